@@ -49,9 +49,8 @@ public class EMSUtil
     /// <param name="inputObject">Input object of any type</param>
     public static string ObjectToXML(object inputObject)
     {
-        // The writer writes UTF-8 with a byte order mark, and ToArray decodes all bytes, so the
-        // returned string can start with a BOM character.
-        XmlTextWriter myXMLTextWriter = new XmlTextWriter(new MemoryStream(), Encoding.UTF8);
+        // UTF-8 without a byte order mark, so the returned string starts with the XML itself.
+        XmlTextWriter myXMLTextWriter = new XmlTextWriter(new MemoryStream(), new UTF8Encoding(false));
         myXMLTextWriter.Formatting = Formatting.Indented;
         XmlSerializer mySoapSerializer = new XmlSerializer(inputObject.GetType());
 

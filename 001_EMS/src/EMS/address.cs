@@ -77,6 +77,16 @@ namespace EMS {
             }
         }
     }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum addressType {
+        
+        /// <remarks/>
+        BILLING,
+    }
 }
 
 #pragma warning restore 1591

@@ -41,6 +41,26 @@ namespace EMS {
             }
         }
     }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum entitlementPolicyRegistrationRequired {
+        
+        /// <remarks/>
+        NOT_REQUIRED,
+    }
+    
+    /// <remarks/>
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.1")]
+    [System.SerializableAttribute()]
+    [System.Xml.Serialization.XmlTypeAttribute(AnonymousType=true)]
+    public enum entitlementPolicyRevocationAllowed {
+        
+        /// <remarks/>
+        True,
+    }
 }
 
 #pragma warning restore 1591

@@ -205,7 +205,7 @@ namespace LogUtil
         public static void TraceException(Exception ex)
         {
             string exName = WpfUtil.GetExceptionNameOrAlias(ex);
-            string exMsg = WpfUtil.GetExceptionText(ex);
+            string exMsg = WpfUtil.GetExceptionText(ex, true);
             string logMsg;
             if (!String.IsNullOrWhiteSpace(exMsg))
             {
