@@ -171,6 +171,7 @@ public class EMSException : System.Exception
 
     private void TraceEmsError()
     {
+        System.Diagnostics.Trace.WriteLine(String.Format("EMS error: {0} ({1})", m_errDesc, m_errCode));
     }
 
     private void NormalizeErr()

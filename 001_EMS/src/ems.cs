@@ -471,10 +471,9 @@ public class HTTPSession
 
             if (emsStatus == HttpStatusCode.Created)
             {
-                // A missing Location header converts to 0. Non-numeric text throws FormatException
-                // and values above 32767 throw OverflowException. Neither is a WebException, so
-                // both pass the catch below unwrapped.
-                locId = Convert.ToInt16(httpWebResponse.Headers["Location"]);
+                // A missing Location header converts to 0. Non-numeric text throws FormatException,
+                // which is not a WebException, so it passes the catch below unwrapped.
+                locId = Convert.ToInt32(httpWebResponse.Headers["Location"]);
             }
             else
             {
