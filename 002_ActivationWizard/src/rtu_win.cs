@@ -491,10 +491,9 @@ public static class rtu_win
 					// " ...".
 					string prodStr = StrUtil.TruncateAtWord(prodAll, 100);
 
-					// The format request asks for "rehost", but this reads
-					// "rehost_enduser_managed". If that attribute is absent, the key is shown as
-					// not rehostable.
-					XmlAttribute attrRehost = key.Attributes["rehost_enduser_managed"];
+					// Reads the "rehost" attribute that the format asks for. If that attribute is
+					// absent, the key is shown as not rehostable.
+					XmlAttribute attrRehost = key.Attributes["rehost"];
 
 					KeyInfo slKey = new KeyInfo()
 					{
