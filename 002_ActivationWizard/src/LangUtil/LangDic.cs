@@ -259,10 +259,8 @@ namespace LangUtil
                             string uriStr = (hpLink.NavigateUri != null) ? hpLink.NavigateUri.OriginalString : null;
                             if (LocalizeProp(hpLink, uriStr, mode, localDic, out val))
                             {
-                                // A translated hyperlink target must be an absolute URI, otherwise
-                                // the constructor throws and the exception reaches the LocalizeWnd
-                                // catch.
-                                hpLink.NavigateUri = new Uri(val);
+                                // The target may be absolute or relative, as at init.
+                                hpLink.NavigateUri = new Uri(val, UriKind.RelativeOrAbsolute);
                             };
                             if (hpLink.Inlines != null)
                             {
@@ -302,9 +300,13 @@ namespace LangUtil
             if (visualObj is FrameworkElement)
             {
                 FrameworkElement fe = visualObj as FrameworkElement;
-                if (LocalizeProp(fe, fe.ToolTip, mode, localDic, out tmpStr))
+                // A text tooltip is kept in a ToolTip of its own, whose tag holds its text, so it
+                // does not share the element's tag with the label or title.
+                if (fe.ToolTip is string) { fe.ToolTip = new ToolTip { Content = fe.ToolTip }; };
+                ToolTip tip = fe.ToolTip as ToolTip;
+                if (tip != null && LocalizeProp(tip, tip.Content, mode, localDic, out tmpStr))
                 {
-                    fe.ToolTip = tmpStr;
+                    tip.Content = tmpStr;
                 }
             };
             // TextBox - особый случай
