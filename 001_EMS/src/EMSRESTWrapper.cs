@@ -78,7 +78,9 @@ public class EMSException : System.Exception
         }
         catch(Exception)
         {
-            /* Just be silent */
+            /* The response could not be read: keep the connection status */
+            m_errCode = (int) m_webStatus;
+            m_errDesc = str_ConnectError;
         }
     }
 

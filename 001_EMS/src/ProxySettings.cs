@@ -366,21 +366,20 @@ public class ProxySettings
     {
         // Any failure other than an HTTP 407 reply, including timeouts and DNS errors, counts as
         // "no auth required".
-        WebClient wc = new WebClient();
-        
+        using(WebClient wc = new WebClient())
         try
         {
             if(proxy != null)
                 wc.Proxy = proxy;
 
-            wc.OpenRead(testUrl);
+            wc.OpenRead(testUrl).Close();
         }
         catch(Exception exc)
         {
             WebException webExc = exc as WebException;
             if(webExc != null)
             {
-                HttpWebResponse httpRes = webExc.Response as HttpWebResponse;
+                using(HttpWebResponse httpRes = webExc.Response as HttpWebResponse)
                 if(httpRes != null)
                 {
                     if(httpRes.StatusCode == HttpStatusCode.ProxyAuthenticationRequired)
@@ -422,9 +421,10 @@ public class ProxySettings
         if(proxy != null)
         {
             // A WebProxy exposes its address directly; other proxies are asked which address they
-            // would use for the test URL.
-            Uri address = (proxy is WebProxy) ? (proxy as WebProxy).Address : proxy.GetProxy(new Uri(_testUrl));
-            if(address != null)
+            // would use for the test URL, and give the URL itself back when they would not use one.
+            Uri testUri = new Uri(_testUrl);
+            Uri address = (proxy is WebProxy) ? (proxy as WebProxy).Address : proxy.GetProxy(testUri);
+            if(address != null && address != testUri)
             {
                 return address.Host;
             }

@@ -154,10 +154,9 @@ public class HTTPSession
         if (requestParameters != null)
         {
 
-            // Values go in exactly as given, without URL encoding, in dictionary enumeration
-            // order. For example, {a:1, b:2} gives "a=1&b=2". The "XML" key adds its raw value
-            // without the key, so {XML:"<x/>"} gives "<x/>". Any other keys are joined to it with
-            // "&".
+            // Keys and values are URL encoded, in dictionary enumeration order. For example,
+            // {a:1, b:"x&y"} gives "a=1&b=x%26y". The "XML" key adds its raw value without the key,
+            // so {XML:"<x/>"} gives "<x/>". Any other keys are joined to it with "&".
             foreach (var row in this.requestParameters)
             {
                 if (sb.Length > 0)
@@ -169,7 +168,7 @@ public class HTTPSession
                 }
                 else
                 {
-                    sb = sb.AppendFormat("{0}={1}", row.Key, row.Value);
+                    sb = sb.AppendFormat("{0}={1}", WebUtility.UrlEncode(row.Key), WebUtility.UrlEncode(row.Value));
                 }
             }
 
@@ -345,6 +344,7 @@ public class HTTPSession
         String uri = String.Format("{0}?{1}", baseUri, sb);
 
         HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(uri);
+        proxySettings.InitWebProxy(webRequest, baseUri);
 
         // Standard header and content information added
         webRequest.Method = "DELETE";
@@ -471,9 +471,11 @@ public class HTTPSession
 
             if (emsStatus == HttpStatusCode.Created)
             {
-                // A missing Location header converts to 0. Non-numeric text throws FormatException,
-                // which is not a WebException, so it passes the catch below unwrapped.
-                locId = Convert.ToInt32(httpWebResponse.Headers["Location"]);
+                // The id is the last segment of the Location, a plain number or a URI. A missing
+                // Location header converts to 0. A non-numeric id throws FormatException, which is
+                // not a WebException, so it passes the catch below unwrapped.
+                string location = httpWebResponse.Headers["Location"];
+                locId = Convert.ToInt32(location?.Substring(location.LastIndexOf('/') + 1));
             }
             else
             {

@@ -16,6 +16,7 @@ public class HTTPSessionTests
     static readonly HttpListener listener = StartListener();
     static Action<HttpListenerContext> answer;
     static string lastCookie;
+    static string lastBody;
 
     static HttpListener StartListener()
     {
@@ -31,7 +32,7 @@ public class HTTPSessionTests
         HttpListener l = (HttpListener)ar.AsyncState;
         HttpListenerContext ctx = l.EndGetContext(ar);
         l.BeginGetContext(OnRequest, l);
-        new StreamReader(ctx.Request.InputStream).ReadToEnd();
+        lastBody = new StreamReader(ctx.Request.InputStream).ReadToEnd();
         lastCookie = ctx.Request.Headers["Cookie"];
         answer(ctx);
         ctx.Response.Close();
@@ -59,9 +60,10 @@ public class HTTPSessionTests
                 ctx.Response.SetCookie(new Cookie("JSESSIONID", "S42", "/"));
             Reply(ctx, 200, "<?xml version=\"1.0\"?><EMSResponse><stat>ok</stat></EMSResponse>");
         };
-        HTTPSession login = new HTTPSession("ws/loginByProductKey.ws", new Dictionary<string, string> { { "productKey", "K1" } }, null, "POST", false);
+        HTTPSession login = new HTTPSession("ws/loginByProductKey.ws", new Dictionary<string, string> { { "productKey", "K1+K2 &x=y" } }, null, "POST", false);
         Assert.IsType<XmlDocument>(login.processRequest());
         Assert.Equal("S42", login.GetToken().SessionId);
+        Assert.Equal("K1+K2 &x=y", WebUtility.UrlDecode(Assert.Single(lastBody.Split('&')).Substring("productKey=".Length)));
 
         XmlDocument doc = (XmlDocument)Call("GET", new Dictionary<string, string>(), login.GetToken());
 
@@ -74,9 +76,28 @@ public class HTTPSessionTests
     {
         answer = ctx => { ctx.Response.AddHeader("Location", "40000"); Reply(ctx, 201, ""); };
         Assert.Equal(40000, Call("PUT", new Dictionary<string, string> { { "XML", "<x/>" } }));
+        answer = ctx => { ctx.Response.AddHeader("Location", "http://127.0.0.1:18091/ems/ws/entitlement/40001"); Reply(ctx, 201, ""); };
+        Assert.Equal(40001, Call("PUT", new Dictionary<string, string> { { "XML", "<x/>" } }));
 
+        // DELETE goes the way the proxy settings say (none here), not through the machine's default proxy.
         answer = ctx => ctx.Response.StatusCode = 204;
-        Assert.Equal(true, Call("DELETE", null));
+        IWebProxy machineProxy = WebRequest.DefaultWebProxy;
+        WebRequest.DefaultWebProxy = new ClosedProxy();
+        try
+        {
+            Assert.Equal(true, Call("DELETE", null));
+        }
+        finally
+        {
+            WebRequest.DefaultWebProxy = machineProxy;
+        }
+    }
+
+    class ClosedProxy : IWebProxy
+    {
+        public ICredentials Credentials { get; set; }
+        public Uri GetProxy(Uri destination) { return new Uri("http://127.0.0.1:1/"); }
+        public bool IsBypassed(Uri host) { return false; }
     }
 
     [Theory]
@@ -99,8 +120,10 @@ public class HTTPSessionTests
         Assert.Equal(message, ex.Message);
     }
 
-    [Fact]
-    public void ProxyAuthIsInvalidWhenTheProxyAnswers407()
+    [Theory]
+    [InlineData("200 OK", true)]
+    [InlineData("407 Proxy Authentication Required", false)]
+    public void ProxyAuthCheckCanBeRepeatedOnAKeptAliveProxy(string status, bool valid)
     {
         TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);
         proxy.Start();
@@ -108,20 +131,28 @@ public class HTTPSessionTests
         {
             while (true)
             {
-                using (TcpClient client = proxy.AcceptTcpClient())
+                TcpClient client = proxy.AcceptTcpClient();
+                Task.Run(() =>
                 {
                     NetworkStream stream = client.GetStream();
                     StreamReader reader = new StreamReader(stream);
-                    while (!string.IsNullOrEmpty(reader.ReadLine())) { }
-                    byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 407 Proxy Authentication Required\r\nProxy-Authenticate: Basic realm=\"test\"\r\nContent-Length: 0\r\nConnection: close\r\n\r\n");
-                    stream.Write(reply, 0, reply.Length);
-                }
+                    while (reader.ReadLine() != null)
+                    {
+                        while (!string.IsNullOrEmpty(reader.ReadLine())) { }
+                        byte[] reply = Encoding.ASCII.GetBytes("HTTP/1.1 " + status + "\r\nProxy-Authenticate: Basic realm=\"test\"\r\nContent-Length: 2\r\n\r\nno");
+                        stream.Write(reply, 0, reply.Length);
+                    }
+                });
             }
         });
         ProxySettings ps = new ProxySettings();
-        ps.InitSmart(ProxySettings.ProxyMode.Manual, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port.ToString(), "user", "wrong");
+        ps.InitSmart(ProxySettings.ProxyMode.Manual, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port.ToString(), "user", "pw");
 
-        Assert.False(ps.IsAuthValid());
+        // Each check hands its connection back, so the third one is not held up by the connection limit.
+        Task<bool[]> checks = Task.Run(() => new bool[] { ps.IsAuthValid(), ps.IsAuthValid(), ps.IsAuthValid() });
+
+        Assert.True(checks.Wait(TimeSpan.FromSeconds(20)));
+        Assert.Equal(new bool[] { valid, valid, valid }, checks.Result);
         proxy.Stop();
     }
 }
