@@ -146,7 +146,7 @@ public class HTTPSessionTests
             }
         });
         ProxySettings ps = new ProxySettings();
-        ps.InitSmart(ProxySettings.ProxyMode.Manual, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port.ToString(), "user", "pw");
+        ps.InitSmart(ProxySettings.ProxyMode.Manual, "127.0.0.1", ((IPEndPoint)proxy.LocalEndpoint).Port.ToString(), "user", "wrong");
 
         // Each check hands its connection back, so the third one is not held up by the connection limit.
         Task<bool[]> checks = Task.Run(() => new bool[] { ps.IsAuthValid(), ps.IsAuthValid(), ps.IsAuthValid() });
