@@ -1,6 +1,6 @@
 /*
  * Stand-in for rtu_windows.dll, the native library of the license manager, which is a host program with devices
- * that can't be had here. It answers what rtu_win (002_ActivationWizard/src/rtu_win.cs) asks, and nothing more.
+ * that can't be had here. It answers what rtu_win (src/rtu_win.cs) asks, and nothing more.
  * build.sh compiles it with gcc, gives its functions the export names "#1", "#2", "#3", "#4" and "#6" that rtu_win
  * imports by ordinal (objcopy --redefine-sym) and links librtu_windows.so, which Mono finds through LD_LIBRARY_PATH.
  *   #1 a fixed run-time version.
