@@ -235,14 +235,14 @@ public class EMSException : System.Exception
 
     public override string ToString()
     {
-        string not = base.ToString();
-        if(string.IsNullOrWhiteSpace(not))
-            not = str_ServerError;
+        string text = base.ToString();
+        if(string.IsNullOrWhiteSpace(text))
+            text = str_ServerError;
 
         if(m_errCode != 0)
-            not += string.Format(" ({0})", m_errCode);
+            text += string.Format(" ({0})", m_errCode);
 
-        return (not);
+        return (text);
     }
 
     public static bool IsEmsResponse(string xmlResp)

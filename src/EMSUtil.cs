@@ -52,9 +52,9 @@ public class EMSUtil
         // UTF-8 without a byte order mark, so the returned string starts with the XML itself.
         XmlTextWriter myXMLTextWriter = new XmlTextWriter(new MemoryStream(), new UTF8Encoding(false));
         myXMLTextWriter.Formatting = Formatting.Indented;
-        XmlSerializer mySoapSerializer = new XmlSerializer(inputObject.GetType());
+        XmlSerializer myXmlSerializer = new XmlSerializer(inputObject.GetType());
 
-        mySoapSerializer.Serialize(myXMLTextWriter, inputObject);
+        myXmlSerializer.Serialize(myXMLTextWriter, inputObject);
 
         MemoryStream stm = (System.IO.MemoryStream)myXMLTextWriter.BaseStream;
         string account = UTF8ByteArrayToString(stm.ToArray());

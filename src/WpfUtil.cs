@@ -76,10 +76,10 @@ public static class WpfUtil
         // Sources are tried in order and the first non-zero code wins; 0 means no code was found.
         if (errCode == 0)
         {
-            COMException ctiEx = ex as COMException;
-            if (ctiEx != null)
+            COMException comEx = ex as COMException;
+            if (comEx != null)
             {
-                errCode = ctiEx.ErrorCode;
+                errCode = comEx.ErrorCode;
             }
         }
         if (errCode == 0)

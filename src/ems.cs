@@ -81,7 +81,7 @@ public class HTTPSession
     public object processRequest(bool allow204 = false)
     {
         string sEmsAction = null;
-        int iUnused = 0;
+        int locId = 0;
         string sEmsActionResult = "";
         HttpStatusCode emsStatus = HttpStatusCode.NoContent;
 
@@ -92,7 +92,7 @@ public class HTTPSession
         }
         else if (this.httpMethod.ToUpper().Equals("PUT") == true)
         {
-            sEmsAction = this.httpPut(out emsStatus, out iUnused);
+            sEmsAction = this.httpPut(out emsStatus, out locId);
         }
         else if (this.httpMethod.ToUpper().Equals("DELETE") == true)
         {
@@ -120,11 +120,11 @@ public class HTTPSession
             return doc;
         }
 
-        // Only PUT sets iUnused, and only on 201. A Location header that is missing gives 0 and
+        // Only PUT sets locId, and only on 201. A Location header that is missing gives 0 and
         // falls through.
-        if (iUnused > 0)
+        if (locId > 0)
         {
-            return iUnused;
+            return locId;
         }
         if (sEmsActionResult == "Deleted")
         {

@@ -188,11 +188,11 @@ public static class rtu_win
 						{
 							// A non-numeric version string makes this throw, and the method then
 							// ends with Exception.
-							Version hasplms = new Version(verStr);
+							Version lmsVer = new Version(verStr);
 							Version minVer = new Version(minMajor, minMinor);
-							string msg = String.Format("HaspLm version: {0} (min {1})", hasplms.ToString(), minVer.ToString());
+							string msg = String.Format("HaspLm version: {0} (min {1})", lmsVer.ToString(), minVer.ToString());
 							LogUtil.AppLog.WriteLine(msg);
-							if (hasplms >= minVer)
+							if (lmsVer >= minVer)
 							{
 								rtuLastErr = RtuErr.StatusOk;
 								break;

@@ -280,10 +280,10 @@ namespace LangUtil
                         }
                         else if (item is Span)
                         {
-                            Span iUSpan = item as Span;
-                            if (iUSpan.Inlines != null)
+                            Span iSpan = item as Span;
+                            if (iSpan.Inlines != null)
                             {
-                                LocalizeInlines(iUSpan.Inlines, mode, localDic);
+                                LocalizeInlines(iSpan.Inlines, mode, localDic);
                             };
                         }
                     };
@@ -343,13 +343,13 @@ namespace LangUtil
                 return;
             };
             // Window falls through to here so that its whole visual tree is processed.
-            int chLenght = VisualTreeHelper.GetChildrenCount(visualObj);
-            for (int idx = 0; idx < chLenght; idx++)
+            int chCount = VisualTreeHelper.GetChildrenCount(visualObj);
+            for (int idx = 0; idx < chCount; idx++)
             {
-                DependencyObject wChOwn = VisualTreeHelper.GetChild(visualObj, idx);
-                if (wChOwn is Visual)
+                DependencyObject child = VisualTreeHelper.GetChild(visualObj, idx);
+                if (child is Visual)
                 {
-                    Visual vis = wChOwn as Visual;
+                    Visual vis = child as Visual;
                     LocalizeVisual(vis, mode, localDic);
                 };
             };

@@ -71,17 +71,17 @@ namespace LogUtil
         public void Test()
         {
             WriteLine("*** Begin Test ***");
-            bool added1 = false;
+            bool addedToTrace = false;
             if (!Trace.Listeners.Contains(this))
             {
                 Trace.Listeners.Add(this);
-                added1 = true;
+                addedToTrace = true;
             };
-            bool added2 = false;
+            bool addedToDebug = false;
             if (!Debug.Listeners.Contains(this))
             {
                 Debug.Listeners.Add(this);
-                added2 = true;
+                addedToDebug = true;
             };
             Trace.WriteLine("---TraceWriteLine---");
             Trace.Assert(false, "---TraceAssert---", "===detailMessage===");
@@ -91,11 +91,11 @@ namespace LogUtil
             Trace.TraceWarning("---TraceWarning---");
             // Flush before removal so that buffered test lines reach the file.
             Trace.Flush();  // обязательно
-            if (added1)
+            if (addedToTrace)
             {
                 Trace.Listeners.Remove(this);
             };
-            if (added2)
+            if (addedToDebug)
             {
                 Debug.Listeners.Remove(this);
             };
