@@ -104,7 +104,6 @@ public class EMSException : System.Exception
 
         /* Read text response */
         string textResp = WebUtil.ReadResponseToEnd(webRes);
-        string contType = webRes.ContentType;
 
         if(IsEmsResponse(textResp))
         {
@@ -119,7 +118,7 @@ public class EMSException : System.Exception
         {
             m_errDesc = StrUtil.TruncateAtWord(textResp, 500);
             // Plain text bodies are cut to about 500 characters at a word boundary.
-            m_errCode = (int) ( m_emsAppError != 0 ? (HttpStatusCode) m_emsAppError : m_httpStatus);
+            m_errCode = ( m_emsAppError != 0 ) ? m_emsAppError : (int) m_httpStatus;
         }
         else
         {

@@ -57,8 +57,7 @@ public class EMSUtil
         myXmlSerializer.Serialize(myXMLTextWriter, inputObject);
 
         MemoryStream stm = (System.IO.MemoryStream)myXMLTextWriter.BaseStream;
-        string account = UTF8ByteArrayToString(stm.ToArray());
-        return account;
+        return UTF8ByteArrayToString(stm.ToArray());
     }
 
     private static string UTF8ByteArrayToString(byte[] characters)
@@ -93,10 +92,9 @@ public class EMSUtil
         string hex = "";
         foreach(char c in asciiString)
         {
-            int tmp = c;
             // Each UTF-16 char becomes at least two hex digits; chars above 0xFF produce more, so
             // output length is not always twice the input.
-            hex += String.Format("{0:x2}", (uint)System.Convert.ToUInt32(tmp.ToString()));
+            hex += String.Format("{0:x2}", (uint)c);
         }
         return hex;
     }

@@ -604,7 +604,7 @@ public class HTTPSession
             if (httpWebResponse.Cookies.Count > 0)
             {
                 Cookie sessionCookie = httpWebResponse.Cookies["JSESSIONID"];
-                String sessionId = sessionCookie != null ? sessionCookie.Value.ToString() : null;
+                String sessionId = sessionCookie != null ? sessionCookie.Value : null;
                 if (sessionId != null)
                 {
                     this.token = new EMSToken(sessionId);

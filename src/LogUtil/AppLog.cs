@@ -126,13 +126,11 @@ namespace LogUtil
             {
                 lPath = FileUtil.GetTempPath();
             };
-            string logPath;
             string path, name;
             FileUtil.GetExeFilename(out name, out path);
             // One log per program name, as "kActivation.log"; repeated attaches reuse the same
             // file.
-            logPath = FileUtil.MakeFilename(lPath, name, "log");
-            return logPath;
+            return FileUtil.MakeFilename(lPath, name, "log");
         }
 
         private static TraceListener traceListener = null;
