@@ -202,9 +202,8 @@ public class EMSException : System.Exception
             m_errDesc = str_ProxyError;
         }
 
-        // 10061 is the socket error checked for a refused connection; it is reported as a proxy
-        // problem with that error code.
-        if(m_webStatus == WebExceptionStatus.ConnectFailure && m_socketError == 10061)
+        // A refused connection is reported as a proxy problem with the socket error as its code.
+        if(m_webStatus == WebExceptionStatus.ConnectFailure && m_socketError == (int) SocketError.ConnectionRefused)
         {
             /* Requested TCP-port is closed */
             m_errCode = m_socketError;
